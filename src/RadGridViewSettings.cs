@@ -4,6 +4,7 @@ using System.Configuration;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows;
+using System.Windows.Data;
 
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
@@ -65,14 +66,16 @@ namespace Telerik.Settings
 				// defines.
 				if( Settings.ColumnSettings.Count > 0 )
 				{
-					// Saved columns are added as new data columns, so automatic column generation
-					// is switched off to avoid a second set of columns.
+					// Saved columns replace the grid's own as new data columns, so automatic column
+					// generation is switched off to avoid a second set of columns.
 					grid.AutoGenerateColumns = false;
+					grid.Columns.Clear();
 
 					foreach( ColumnSetting columnSettings in Settings.ColumnSettings )
 					{
 						GridViewDataColumn column = new GridViewDataColumn();
 						column.UniqueName = columnSettings.UniqueName;
+						column.DataMemberBinding = new Binding( columnSettings.PropertyName );
 						column.HeaderText = columnSettings.HeaderText;
 						if( columnSettings.Width != null )
 							column.Width = new GridLength( (double)columnSettings.Width );
@@ -186,7 +189,7 @@ namespace Telerik.Settings
 								// Widths are taken from the rendered header cells, so a column
 								// that has no header cell at save time gets no width and comes
 								// back at its default size.
-								GridViewHeaderCell h = headerRow.ChildrenOfType<GridViewHeaderCell>().Where( cell => cell.Column.UniqueName == columnSettings.PropertyName ).FirstOrDefault();
+								GridViewHeaderCell h = headerRow.ChildrenOfType<GridViewHeaderCell>().Where( cell => cell.Column.UniqueName == columnSettings.UniqueName ).FirstOrDefault();
 								if( h != null )
 									columnSettings.Width = h.ActualWidth;
 							}

@@ -57,7 +57,8 @@ namespace Telerik.Windows.Controls.GridView
 		}
 
 		/// <summary>
-		/// Adding a column makes the grid its parent and gives it a header cell.
+		/// Adding a column makes the grid its parent and gives it a header cell; clearing the
+		/// columns clears their header cells.
 		/// </summary>
 		private class ColumnCollection : Collection<GridViewColumn>
 		{
@@ -73,6 +74,12 @@ namespace Telerik.Windows.Controls.GridView
 				column.Parent = grid;
 				grid.headerRow.Children.Insert( index, new GridViewHeaderCell( column ) );
 				base.InsertItem( index, column );
+			}
+
+			protected override void ClearItems()
+			{
+				grid.headerRow.Children.Clear();
+				base.ClearItems();
 			}
 		}
 	}
