@@ -139,16 +139,16 @@ namespace Telerik.Settings
 						// A saved filter is applied only to a field filter that already exists on
 						// the grid with the same field name; filters for fields the grid no longer
 						// has are dropped without notice.
-						FieldFilterDescription f = filterDescription.FilterDescriptions.OfType<FieldFilterDescription>().Where( fd => fd.FieldName == filterSettings.PropertyName ).FirstOrDefault();
-						if( f != null )
+						FieldFilterDescription field = filterDescription.FilterDescriptions.OfType<FieldFilterDescription>().Where( fd => fd.FieldName == filterSettings.PropertyName ).FirstOrDefault();
+						if( field != null )
 						{
-							f.Filter1.Operator = filterSettings.Filter1.Operator;
-							f.Filter1.Value = filterSettings.Filter1.Value;
-							f.Filter2.Operator = filterSettings.Filter2.Operator;
-							f.Filter2.Value = filterSettings.Filter2.Value;
+							field.Filter1.Operator = filterSettings.Filter1.Operator;
+							field.Filter1.Value = filterSettings.Filter1.Value;
+							field.Filter2.Operator = filterSettings.Filter2.Operator;
+							field.Filter2.Value = filterSettings.Filter2.Value;
 
 							foreach( FilterDescriptor filterDescriptor in filterSettings.SelectedValues )
-								f.SelectedValues.Add( filterDescriptor );
+								field.SelectedValues.Add( filterDescriptor );
 						}
 					}
 				}
@@ -189,9 +189,9 @@ namespace Telerik.Settings
 								// Widths are taken from the rendered header cells, so a column
 								// that has no header cell at save time gets no width and comes
 								// back at its default size.
-								GridViewHeaderCell h = headerRow.ChildrenOfType<GridViewHeaderCell>().Where( cell => cell.Column.UniqueName == columnSettings.UniqueName ).FirstOrDefault();
-								if( h != null )
-									columnSettings.Width = h.ActualWidth;
+								GridViewHeaderCell headerCell = headerRow.ChildrenOfType<GridViewHeaderCell>().Where( cell => cell.Column.UniqueName == columnSettings.UniqueName ).FirstOrDefault();
+								if( headerCell != null )
+									columnSettings.Width = headerCell.ActualWidth;
 							}
 
 							Settings.ColumnSettings.Add( columnSettings );
@@ -205,11 +205,11 @@ namespace Telerik.Settings
 
 					CompositeFilterDescription filterDescription = grid.FilterDescription as CompositeFilterDescription;
 
-					foreach( FilterDescription filterDescriptor in filterDescription.FilterDescriptions )
+					foreach( FilterDescription description in filterDescription.FilterDescriptions )
 					{
-						if( filterDescriptor is FieldFilterDescription )
+						if( description is FieldFilterDescription )
 						{
-							FieldFilterDescription field = (FieldFilterDescription)filterDescriptor;
+							FieldFilterDescription field = (FieldFilterDescription)description;
 
 							// Inactive field filters are not stored, so a restored grid only
 							// carries the filters that were in effect.
